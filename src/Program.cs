@@ -1,0 +1,19 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Resources;
+using zaldeRia.Setup.Diagnostic;
+using zaldeRia.Setup.Metadata;
+
+namespace zaldeRia.Setup.Install
+{
+	internal static class Program
+	{
+		[STAThread]
+		public static Int32 Main(String[] args)
+		{
+			// Must run before Runner.Run, whose types come from the bundled libraries.
+			AssemblyResolver.Initialize();
+			return Runner.Run(args);
+		}
+	}
+}
