@@ -1,0 +1,5 @@
+namespace zaldeRia.Setup.Errors;
+
+public class SetupException(SetupError error) : Exception(error.Message) {
+	public SetupError Error { get; } = error;
+}

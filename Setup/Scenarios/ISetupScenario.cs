@@ -1,0 +1,6 @@
+namespace zaldeRia.Setup.Scenarios;
+
+public interface ISetupScenario {
+	void Prepare();
+	void Run();
+}

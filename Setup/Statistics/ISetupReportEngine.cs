@@ -1,0 +1,4 @@
+namespace zaldeRia.Setup.Statistics;
+
+public interface ISetupReportEngine {
+}
