@@ -35,6 +35,7 @@ public class InteractiveEngine : SilentEngine {
 
 	// Off the UI thread; a launch action that offers no new one closes the window.
 	void Start(Func<SetupError> work, bool isLaunchAction) {
+		IsCancelled = false;
 		close.Enabled = false;
 		message.Text = "";
 		new Thread(() => {
