@@ -1,3 +1,4 @@
+using IWshRuntimeLibrary;
 using static System.Environment;
 
 namespace zaldeRia.Setup;
@@ -9,4 +10,6 @@ public class SetupFileSystem(string applicationName, string brokerNameHash) {
 	public string LauncherPath => Path.Combine(ProductFolderPath, applicationName + ".exe");
 
 	public bool IsInProductFolder(string path) => path.StartsWith(ProductFolderPath + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase);
+
+	public bool IsProductShortcut(string path) => File.Exists(path) && IsInProductFolder(new WshShell().CreateShortcut(path).TargetPath);
 }

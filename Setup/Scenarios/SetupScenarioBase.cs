@@ -82,12 +82,10 @@ public abstract class SetupScenarioBase(ISetupContext setupContext, ISetupEngine
 		shortcut.Save();
 	});
 
-	bool IsProductShortcut(string path) => File.Exists(path) && FileSystem.IsInProductFolder(new WshShell().CreateShortcut(path).TargetPath);
-
 	protected string[] SafeRemoveAllShortcuts(string folderPath) {
 		string[] removed = [];
 		Safe(() => {
-			removed = Directory.GetFiles(folderPath, "*.lnk").Where(IsProductShortcut).ToArray();
+			removed = Directory.GetFiles(folderPath, "*.lnk").Where(FileSystem.IsProductShortcut).ToArray();
 			foreach (var path in removed) File.Delete(path);
 		});
 		return removed;
@@ -95,7 +93,7 @@ public abstract class SetupScenarioBase(ISetupContext setupContext, ISetupEngine
 
 	protected void SafeRenameExistingLegacyShortcut(string folderPath) => Safe(() => {
 		var legacyPath = Combine(folderPath, Manifest.ImmutableSimplifiedApplicationName + ".lnk");
-		if (IsProductShortcut(legacyPath)) File.Move(legacyPath, Combine(folderPath, Manifest.ProductName + ".lnk"));
+		if (FileSystem.IsProductShortcut(legacyPath)) File.Move(legacyPath, Combine(folderPath, Manifest.ProductName + ".lnk"));
 	});
 
 	protected void SafeRemovePreviousVersions() {

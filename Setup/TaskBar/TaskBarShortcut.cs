@@ -20,7 +20,7 @@ public static class TaskBarShortcut {
 
 	public static bool TryFixLegacyShortcutNames(string applicationName, string brokerNameHash) => Try(() => {
 		var legacyPath = Combine(pinnedFolderPath, applicationName + ".lnk");
-		if (!File.Exists(legacyPath) || !new SetupFileSystem(applicationName, brokerNameHash).IsInProductFolder(new WshShell().CreateShortcut(legacyPath).TargetPath)) return;
+		if (!new SetupFileSystem(applicationName, brokerNameHash).IsProductShortcut(legacyPath)) return;
 		File.Move(legacyPath, Combine(pinnedFolderPath, UninstallSection.OfProduct(applicationName, brokerNameHash).GetValue("DisplayName") + ".lnk"));
 	});
 
