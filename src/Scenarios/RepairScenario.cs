@@ -37,7 +37,7 @@ namespace zaldeRia.Setup.Install.Scenarios {
             // Only processes running from inside the product folder count. The appended backslash
             // keeps a sibling folder with the same name prefix from matching. Repair stays offered
             // so the user can retry after closing the app.
-            if (Process.GetProcessesByName(Context.Manifest.ImmutableSimplifiedApplicationName).Any(p => p.MainModule != null && p.MainModule.FileName.StartsWith(Context.FileSystem.ProductFolderPath.TrimEnd('\\') + "\\"))) {
+            if (Process.GetProcessesByName(Context.Manifest.ImmutableSimplifiedApplicationName).Any(p => { try { return p.MainModule != null && p.MainModule.FileName.StartsWith(Context.FileSystem.ProductFolderPath.TrimEnd('\\') + "\\"); } catch { return false; } })) {
                 EnableRepairLaunch();
                 throw new SetupException(SetupError.AnotherZaldeRiaInstanceIsRunning);
             }
