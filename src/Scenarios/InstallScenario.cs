@@ -55,7 +55,7 @@ namespace zaldeRia.Setup.Install.Scenarios {
                 UninstallClickOnce(clickOnceUninstallSection, out shortcuts);
             }
 
-            using (var progress = Engine.CreateProgress(SetupStrings.InstallingViewView2)) {
+            using (var progress = Engine.CreateProgress(SetupStrings.InstallingWebView2)) {
                 progress.SetIntermediate();
                 DownloadAndInstallWebView2IfNeeded(progress);
             }

@@ -70,7 +70,7 @@ namespace zaldeRia.Setup.Install.Scenarios {
             RestoreUninstaller();
             RestoreLauncher();
 
-            using (var progress = Engine.CreateProgress(SetupStrings.InstallingViewView2)) {
+            using (var progress = Engine.CreateProgress(SetupStrings.InstallingWebView2)) {
                 progress.SetIntermediate();
                 DownloadAndInstallWebView2IfNeeded(progress);
             }
