@@ -74,7 +74,7 @@ public class InteractiveEngine : SilentEngine {
 	public override SetupProgress CreateProgress(string caption) {
 		var progress = base.CreateProgress(caption);
 		progress.Changed += () => OnUi(() => {
-			bar.Style = progress.IsIntermediate ? ProgressBarStyle.Marquee : ProgressBarStyle.Blocks;
+			bar.Style = progress.IsIndeterminate ? ProgressBarStyle.Marquee : ProgressBarStyle.Blocks;
 			bar.Value = progress.Percent;
 		});
 		OnUi(() => this.caption.Text = caption);

@@ -3,19 +3,19 @@ namespace zaldeRia.Setup.Progress;
 public class SetupProgress : IDisposable {
 	int percent;
 	public event Action Changed;
-	public bool IsIntermediate { get; private set; }
+	public bool IsIndeterminate { get; private set; }
 
 	public int Percent {
 		get => percent;
 		set {
 			percent = value;
-			IsIntermediate = false;
+			IsIndeterminate = false;
 			Changed?.Invoke();
 		}
 	}
 
-	public void SetIntermediate() {
-		IsIntermediate = true;
+	public void SetIndeterminate() {
+		IsIndeterminate = true;
 		Changed?.Invoke();
 	}
 

@@ -56,12 +56,12 @@ namespace zaldeRia.Setup.Install.Scenarios {
             }
 
             using (var progress = Engine.CreateProgress(SetupStrings.InstallingWebView2)) {
-                progress.SetIntermediate();
+                progress.SetIndeterminate();
                 DownloadAndInstallWebView2IfNeeded(progress);
             }
 
             using (var progress = Engine.CreateProgress(SetupStrings.Action_Completing)) {
-                progress.SetIntermediate();
+                progress.SetIndeterminate();
                 RegisterApplication();
                 SetIsNetworkDeployed();
 

@@ -47,7 +47,7 @@ namespace zaldeRia.Setup.Install.Scenarios {
 
             string[] desktopShortcutPaths, startMenuShortcutPaths;
             using (var progress = Engine.CreateProgress(SetupStrings.Action_Uninstalling)) {
-                progress.SetIntermediate();
+                progress.SetIndeterminate();
                 desktopShortcutPaths = SafeRemoveAllShortcuts(Context.FileSystem.UserDesktopFolderPath);
                 startMenuShortcutPaths = SafeRemoveAllShortcuts(Context.FileSystem.UserProgramsFolderPath);
                 // If removing any version fails, the removed shortcuts are restored and the error
@@ -71,12 +71,12 @@ namespace zaldeRia.Setup.Install.Scenarios {
             RestoreLauncher();
 
             using (var progress = Engine.CreateProgress(SetupStrings.InstallingWebView2)) {
-                progress.SetIntermediate();
+                progress.SetIndeterminate();
                 DownloadAndInstallWebView2IfNeeded(progress);
             }
 
             using (var progress = Engine.CreateProgress(SetupStrings.Action_Completing)) {
-                progress.SetIntermediate();
+                progress.SetIndeterminate();
                 RegisterApplication();
                 SetIsNetworkDeployed();
 
