@@ -1,8 +1,4 @@
 using System;
-using System.Runtime.CompilerServices;
-using System.Resources;
-using zaldeRia.Setup.Diagnostic;
-using zaldeRia.Setup.Metadata;
 
 namespace zaldeRia.Setup.Install
 {

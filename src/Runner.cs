@@ -1,5 +1,4 @@
 using System;
-using System.Security.Authentication;
 using System.Text;
 using zaldeRia.Setup.Engines;
 using zaldeRia.Setup.Diagnostic;

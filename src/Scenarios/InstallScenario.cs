@@ -2,7 +2,6 @@ using System;
 using zaldeRia.Setup.ClickOnce;
 using zaldeRia.Setup.ClickOnce.Steps;
 using zaldeRia.Setup.Engines;
-using zaldeRia.Setup.Progress;
 using zaldeRia.Setup.Properties;
 using zaldeRia.Setup.Registry;
 using zaldeRia.Setup.Scenarios;

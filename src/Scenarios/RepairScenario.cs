@@ -3,10 +3,8 @@ using System.Diagnostics;
 using System.Linq;
 using zaldeRia.Setup.Engines;
 using zaldeRia.Setup.Errors;
-using zaldeRia.Setup.Registry;
 using zaldeRia.Setup.Properties;
 using zaldeRia.Setup.Scenarios;
-using zaldeRia.Setup.Progress;
 using zaldeRia.Setup.TaskBar;
 
 namespace zaldeRia.Setup.Install.Scenarios {
